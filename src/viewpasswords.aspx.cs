@@ -1,0 +1,239 @@
+using System;
+using System.Globalization;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using Telerik.Web.UI;
+
+namespace ASP
+{
+    public partial class passwords_shared_viewpasswords_aspx : global::passwords_Shared_viewpasswords
+    {
+        private RadComboBox BuildListAdminActionsComboBox()
+        {
+            RadComboBox comboBox = new RadComboBox();
+            // The field is assigned before the control is configured, so the page can reach the
+            // combo box as soon as it exists.
+            ListAdminActionsComboBox = comboBox;
+            comboBox.ApplyStyleSheetSkin(this);
+            comboBox.ID = "ListAdminActionsComboBox";
+            comboBox.Skin = "Metro";
+            comboBox.Width = Unit.Pixel(290);
+            // Choosing an action posts back immediately; there is no separate submit button.
+            comboBox.AutoPostBack = true;
+            comboBox.EnableScreenBoundaryDetection = true;
+            // The client handler runs before the selection postback and can act on it first.
+            comboBox.OnClientSelectedIndexChanging = "ListAdminActionsComboBoxIndexChanging";
+            // Items are added after the properties are set, into the combo box's own item
+            // collection.
+            __BuildControl__control598(comboBox.Items);
+            return comboBox;
+        }
+
+        private HtmlGenericControl BuildListAdminActions()
+        {
+            HtmlGenericControl container = new HtmlGenericControl("div");
+            ListAdminActions = container;
+            container.ID = "ListAdminActions";
+            // Displayed inline so the admin list actions sit on the same row as the other toolbar
+            // controls.
+            container.Attributes["style"] = "display: inline;";
+            IParserAccessor parser = container;
+            parser.AddParsedSubObject(__BuildControl__control597());
+            parser.AddParsedSubObject(BuildListAdminActionsComboBox());
+            parser.AddParsedSubObject(new LiteralControl("                                \r\n                            "));
+            return container;
+        }
+
+        private HtmlGenericControl BuildActionsToolbar()
+        {
+            HtmlGenericControl toolbar = new HtmlGenericControl("div");
+            ActionsToolbar = toolbar;
+            toolbar.ID = "ActionsToolbar";
+            // The minimum width stops the toolbar items from wrapping on narrow windows.
+            toolbar.Attributes["style"] = "margin-top: 8px; min-width: 780px;";
+            IParserAccessor parser = toolbar;
+            // Literal and control builders are interleaved in this order; moving a call changes
+            // both the markup and the button order.
+            parser.AddParsedSubObject(__BuildControl__control576());
+            parser.AddParsedSubObject(__BuildControlModifyActions());
+            parser.AddParsedSubObject(__BuildControl__control580());
+            parser.AddParsedSubObject(__BuildControlDocumentsButton());
+            parser.AddParsedSubObject(__BuildControl__control582());
+            parser.AddParsedSubObject(__BuildControlPermalinkButton());
+            parser.AddParsedSubObject(__BuildControl__control584());
+            parser.AddParsedSubObject(__BuildControlGridActions());
+            parser.AddParsedSubObject(__BuildControl__control596());
+            parser.AddParsedSubObject(BuildListAdminActions());
+            parser.AddParsedSubObject(new LiteralControl("\r\n                        "));
+            return toolbar;
+        }
+
+        private RadAjaxPanel __BuildControlActionsToolbarPanel()
+        {
+            RadAjaxPanel panel = new RadAjaxPanel();
+            ActionsToolbarPanel = panel;
+            panel.ApplyStyleSheetSkin(this);
+            panel.ID = "ActionsToolbarPanel";
+            // Inline render mode emits a span rather than a div, so the panel does not break the
+            // flow of the surrounding layout.
+            panel.RenderMode = UpdatePanelRenderMode.Inline;
+            IParserAccessor parser = panel;
+            parser.AddParsedSubObject(__BuildControl__control575());
+            parser.AddParsedSubObject(BuildActionsToolbar());
+            parser.AddParsedSubObject(new LiteralControl("\r\n                       "));
+            return panel;
+        }
+
+        private LiteralControl __BuildControl__control623()
+        {
+            return new LiteralControl("\r\n                        <!-- End of Passwords Grid -->\r\n\r\n                        <!-- Beginning of Recent Activity Grid -->\r\n                        ");
+        }
+
+        private LiteralControl __BuildControl__control624()
+        {
+            return new LiteralControl("\r\n                        <div class=\"title\" style=\"padding-top: 25px;\">");
+        }
+
+        private System.Web.UI.WebControls.Image __BuildControlRecentyActivityImage()
+        {
+            System.Web.UI.WebControls.Image image = new System.Web.UI.WebControls.Image();
+            RecentyActivityImage = image;
+            image.ApplyStyleSheetSkin(this);
+            image.ID = "RecentyActivityImage";
+            image.ImageUrl = "~/images/black-auditing-16.png";
+            image.ImageAlign = ImageAlign.Baseline;
+            return image;
+        }
+
+        private LiteralControl __BuildControl__control625()
+        {
+            return new LiteralControl("&nbsp;&nbsp;Recent Activity&nbsp;");
+        }
+
+        private ImageButton __BuildControlImageButton1()
+        {
+            ImageButton button = new ImageButton();
+            ImageButton1 = button;
+            button.ApplyStyleSheetSkin(this);
+            button.ID = "ImageButton1";
+            button.Attributes["src"] = "/images/black-information-16.png";
+            // The tooltip states the grid's limits, 30 days of data and at most 500 records.
+            button.ToolTip = "Show the past 30 days worth of Auditing data, and a maximum of 500 records.";
+            button.Attributes["style"] = "width: 16px; height: 16px; border-style: none; margin-bottom: -2px;";
+            return button;
+        }
+
+        private LiteralControl __BuildControl__control626()
+        {
+            return new LiteralControl("&nbsp;");
+        }
+
+        private LinkButton __BuildControlClearFilterButton()
+        {
+            LinkButton button = new LinkButton();
+            ClearFilterButton = button;
+            button.ApplyStyleSheetSkin(this);
+            button.ID = "ClearFilterButton";
+            button.CssClass = "stLink";
+            // Clearing the filter skips validation so a failing validator elsewhere on the page
+            // cannot block it.
+            button.CausesValidation = false;
+            // The link hides itself on the client before the postback is sent.
+            button.OnClientClick = "HideClearFilterButton();";
+            // Hidden by default; it is shown only once a filter is applied.
+            button.Attributes["style"] = "font-size: 14px; display: none;";
+            ((IParserAccessor)button).AddParsedSubObject(new LiteralControl("Clear Filter"));
+            return button;
+        }
+
+        private LiteralControl __BuildControl__control628()
+        {
+            // Closes the title div opened by the preceding literal.
+            return new LiteralControl("</div>\r\n                            ");
+        }
+
+        private GridDateTimeColumn __BuildControl__control631()
+        {
+            GridDateTimeColumn column = new GridDateTimeColumn();
+            // Sorting on the raw DateTime keeps chronological order instead of the order of the
+            // formatted text.
+            column.DataField = "AuditDate";
+            column.HeaderText = "Date";
+            column.SortExpression = "AuditDate";
+            column.UniqueName = "AuditDate";
+            column.DataType = typeof(DateTime);
+            // Item and header widths are both fixed at 150 pixels so the date column stays
+            // aligned.
+            column.ItemStyle.Width = Unit.Pixel(150);
+            column.HeaderStyle.Width = Unit.Pixel(150);
+            return column;
+        }
+
+        private GridTemplateColumn __BuildControl__control632()
+        {
+            return CreateEncodedTextColumn("Activity", "Activity");
+        }
+
+        private GridTemplateColumn __BuildControl__control636()
+        {
+            return CreateEncodedTextColumn("UserID", "UserID");
+        }
+
+        private GridTemplateColumn __BuildControl__control640()
+        {
+            return CreateEncodedTextColumn("FirstName", "First Name");
+        }
+
+        private GridTemplateColumn __BuildControl__control644()
+        {
+            return CreateEncodedTextColumn("Surname", "Surname");
+        }
+
+        private GridTemplateColumn __BuildControl__control648()
+        {
+            return CreateEncodedTextColumn("IPAddress", "IP Address");
+        }
+
+        private GridTemplateColumn CreateEncodedTextColumn(string fieldName, string headerText)
+        {
+            GridTemplateColumn column = new GridTemplateColumn();
+            // Each item renders one encoded literal, which is why these columns are template
+            // columns rather than bound columns.
+            column.ItemTemplate = new CompiledBindableTemplateBuilder(
+                container => ((IParserAccessor)container).AddParsedSubObject(CreateEncodedFieldLiteral(fieldName)),
+                null);
+            // DataField, UniqueName and SortExpression share the field name, so sorting and
+            // filtering key on the same data column that is displayed.
+            column.DataField = fieldName;
+            column.UniqueName = fieldName;
+            column.SortExpression = fieldName;
+            column.HeaderText = headerText;
+            column.DataType = typeof(string);
+            // Filter typing posts back at once, and the default match is a substring match rather
+            // than equality.
+            column.AutoPostBackOnFilter = true;
+            column.CurrentFilterFunction = GridKnownFunction.Contains;
+            return column;
+        }
+
+        private DataBoundLiteralControl CreateEncodedFieldLiteral(string fieldName)
+        {
+            // One static part plus one data-bound slot; index 0 in SetDataBoundString fills the
+            // single bound slot.
+            DataBoundLiteralControl literal = new DataBoundLiteralControl(1, 1);
+            // TemplateControl must be the page so Eval in the binding handler resolves against the
+            // grid item's data.
+            literal.TemplateControl = this;
+            literal.DataBinding += (sender, e) =>
+            {
+                DataBoundLiteralControl boundLiteral = (DataBoundLiteralControl)sender;
+                // Eval's result is HTML-encoded before it is written, so markup in audit values
+                // renders as text; a null field throws here instead of showing empty.
+                boundLiteral.SetDataBoundString(0, Convert.ToString(HttpUtility.HtmlEncode(Eval(fieldName).ToString()), CultureInfo.CurrentCulture));
+            };
+            return literal;
+        }
+    }
+}

@@ -142,12 +142,12 @@ namespace ASP
 
         private void BuildAuditingColumns(GridColumnCollection columns)
         {
-            columns.Add(BuildAuditDateColumn());
-            columns.Add(BuildAuditTemplateColumn1());
-            columns.Add(BuildAuditTemplateColumn2());
-            columns.Add(BuildAuditTemplateColumn3());
-            columns.Add(BuildAuditTemplateColumn4());
-            columns.Add(BuildAuditTemplateColumn5());
+            columns.Add(__BuildControl__control631());
+            columns.Add(__BuildControl__control632());
+            columns.Add(__BuildControl__control636());
+            columns.Add(__BuildControl__control640());
+            columns.Add(__BuildControl__control644());
+            columns.Add(__BuildControl__control648());
             columns.Add(BuildDescriptionColumn());
         }
 

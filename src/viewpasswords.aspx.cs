@@ -235,5 +235,131 @@ namespace ASP
             };
             return literal;
         }
+
+        public passwords_shared_viewpasswords_aspx()
+        {
+            AppRelativeVirtualPath = "~/passwords/Shared/viewpasswords.aspx";
+        }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            __BuildControlTree(this);
+        }
+
+        private void __BuildControlTree(passwords_shared_viewpasswords_aspx page)
+        {
+            IParserAccessor parser = page;
+            parser.AddParsedSubObject(new LiteralControl("<!DOCTYPE html>\r\n<html>\r\n<head>\r\n    <title>View Passwords</title>\r\n    <script src=\"/scripts/viewpasswords.js\"></script>\r\n</head>\r\n<body>\r\n    "));
+            parser.AddParsedSubObject(__BuildControlform1());
+            parser.AddParsedSubObject(new LiteralControl("\r\n</body>\r\n</html>\r\n"));
+        }
+
+        private HtmlForm __BuildControlform1()
+        {
+            HtmlForm form = new HtmlForm();
+            form.ID = "form1";
+            Control[] controls =
+            {
+                __BuildControlActionsToolbarPanel(),
+                __BuildControl__control623(), __BuildControl__control624(), __BuildControlRecentyActivityImage(),
+                __BuildControl__control625(), __BuildControlImageButton1(), __BuildControl__control626(),
+                __BuildControlClearFilterButton(), __BuildControl__control628(),
+                BuildRadGrid2(),
+                BuildGridToolbarOpeningLiteral(), BuildGridToolbarIndentLiteral(), BuildRefreshAuditingButton(),
+                BuildGridToolbarSeparatorLiteral(), BuildGridActionsComboBox3(), BuildGridToolbarTrailingLiteral(),
+                new LiteralControl("</div>\r\n    "),
+            };
+            foreach (Control control in controls)
+                ((IParserAccessor)form).AddParsedSubObject(control);
+            return form;
+        }
+
+        private LiteralControl __BuildControl__control575()
+        {
+            return new LiteralControl("\r\n                        ");
+        }
+
+        private LiteralControl __BuildControl__control576()
+        {
+            return new LiteralControl("\r\n                            ");
+        }
+
+        private LiteralControl __BuildControl__control580()
+        {
+            return BuildGridToolbarSeparatorLiteral();
+        }
+
+        private LiteralControl __BuildControl__control582()
+        {
+            return BuildGridToolbarSeparatorLiteral();
+        }
+
+        private LiteralControl __BuildControl__control584()
+        {
+            return BuildGridToolbarSeparatorLiteral();
+        }
+
+        private LiteralControl __BuildControl__control596()
+        {
+            return BuildGridToolbarSeparatorLiteral();
+        }
+
+        private LiteralControl __BuildControl__control597()
+        {
+            return new LiteralControl("\r\n                                ");
+        }
+
+        private HtmlGenericControl __BuildControlModifyActions()
+        {
+            ModifyActions = CreateInlineActions("ModifyActions");
+            return ModifyActions;
+        }
+
+        private HtmlGenericControl __BuildControlGridActions()
+        {
+            GridActions = CreateInlineActions("GridActions");
+            return GridActions;
+        }
+
+        private HtmlGenericControl CreateInlineActions(string id)
+        {
+            HtmlGenericControl container = new HtmlGenericControl("div");
+            container.ID = id;
+            container.Attributes["style"] = "display: inline;";
+            return container;
+        }
+
+        private LinkButton __BuildControlDocumentsButton()
+        {
+            DocumentsButton = CreateToolbarLink("DocumentsButton", "Documents");
+            return DocumentsButton;
+        }
+
+        private LinkButton __BuildControlPermalinkButton()
+        {
+            PermalinkButton = CreateToolbarLink("PermalinkButton", "Permalink");
+            return PermalinkButton;
+        }
+
+        private LinkButton CreateToolbarLink(string id, string text)
+        {
+            LinkButton button = new LinkButton();
+            button.ApplyStyleSheetSkin(this);
+            button.ID = id;
+            button.CssClass = "stLink";
+            button.Text = text;
+            return button;
+        }
+
+        private void __BuildControl__control598(RadComboBoxItemCollection items)
+        {
+            // Like the grid actions' heading: no Value, shown in italic.
+            RadComboBoxItem heading = new RadComboBoxItem();
+            heading.ApplyStyleSheetSkin(this);
+            heading.Text = "List Admin Actions...";
+            heading.Font.Italic = true;
+            items.Add(heading);
+        }
     }
 }

@@ -30,16 +30,22 @@ public sealed class Site : IDisposable
         Url = $"http://127.0.0.1:{port}/passwords/Shared/viewpasswords.aspx";
         server = Process.Start("bash", new[] { Path.Combine(repo, "start-site.sh"), port.ToString(), folder });
         using var client = new HttpClient();
-        for (var waited = Stopwatch.StartNew(); ; Thread.Sleep(500))
+        for (var waited = Stopwatch.StartNew(); !Responds(client); Thread.Sleep(500))
         {
-            try
-            {
-                if (client.GetAsync(Url).Result.IsSuccessStatusCode)
-                    break;
-            }
-            catch (AggregateException) when (waited.Elapsed < TimeSpan.FromMinutes(2))
-            {
-            }
+            if (waited.Elapsed > TimeSpan.FromMinutes(2))
+                throw new TimeoutException("The site did not start at " + Url);
+        }
+    }
+
+    private bool Responds(HttpClient client)
+    {
+        try
+        {
+            return client.GetAsync(Url).Result.IsSuccessStatusCode;
+        }
+        catch (AggregateException)
+        {
+            return false;
         }
     }
 

@@ -142,12 +142,12 @@ namespace ASP
 
         private void BuildAuditingColumns(GridColumnCollection columns)
         {
-            columns.Add(__BuildControl__control631());
-            columns.Add(__BuildControl__control632());
-            columns.Add(__BuildControl__control636());
-            columns.Add(__BuildControl__control640());
-            columns.Add(__BuildControl__control644());
-            columns.Add(__BuildControl__control648());
+            columns.Add(BuildAuditDateColumn());
+            columns.Add(BuildActivityColumn());
+            columns.Add(BuildUserIdColumn());
+            columns.Add(BuildFirstNameColumn());
+            columns.Add(BuildSurnameColumn());
+            columns.Add(BuildIPAddressColumn());
             columns.Add(BuildDescriptionColumn());
         }
 
@@ -224,7 +224,7 @@ namespace ASP
             return button;
         }
 
-        private LiteralControl BuildGridToolbarSeparatorLiteral()
+        private LiteralControl BuildToolbarSeparatorLiteral()
         {
             return new LiteralControl("&nbsp;|&nbsp;\r\n                                ");
         }

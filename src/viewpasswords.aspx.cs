@@ -27,7 +27,7 @@ namespace ASP
             comboBox.OnClientSelectedIndexChanging = "ListAdminActionsComboBoxIndexChanging";
             // Items are added after the properties are set, into the combo box's own item
             // collection.
-            __BuildControl__control598(comboBox.Items);
+            BuildListAdminActionItems(comboBox.Items);
             return comboBox;
         }
 
@@ -40,7 +40,7 @@ namespace ASP
             // controls.
             container.Attributes["style"] = "display: inline;";
             IParserAccessor parser = container;
-            parser.AddParsedSubObject(__BuildControl__control597());
+            parser.AddParsedSubObject(BuildListAdminActionsOpeningLiteral());
             parser.AddParsedSubObject(BuildListAdminActionsComboBox());
             parser.AddParsedSubObject(new LiteralControl("                                \r\n                            "));
             return container;
@@ -56,21 +56,21 @@ namespace ASP
             IParserAccessor parser = toolbar;
             // Literal and control builders are interleaved in this order; moving a call changes
             // both the markup and the button order.
-            parser.AddParsedSubObject(__BuildControl__control576());
-            parser.AddParsedSubObject(__BuildControlModifyActions());
-            parser.AddParsedSubObject(__BuildControl__control580());
-            parser.AddParsedSubObject(__BuildControlDocumentsButton());
-            parser.AddParsedSubObject(__BuildControl__control582());
-            parser.AddParsedSubObject(__BuildControlPermalinkButton());
-            parser.AddParsedSubObject(__BuildControl__control584());
-            parser.AddParsedSubObject(__BuildControlGridActions());
-            parser.AddParsedSubObject(__BuildControl__control596());
+            parser.AddParsedSubObject(BuildActionsToolbarOpeningLiteral());
+            parser.AddParsedSubObject(BuildModifyActions());
+            parser.AddParsedSubObject(BuildToolbarSeparatorLiteral());
+            parser.AddParsedSubObject(BuildDocumentsButton());
+            parser.AddParsedSubObject(BuildToolbarSeparatorLiteral());
+            parser.AddParsedSubObject(BuildPermalinkButton());
+            parser.AddParsedSubObject(BuildToolbarSeparatorLiteral());
+            parser.AddParsedSubObject(BuildGridActions());
+            parser.AddParsedSubObject(BuildToolbarSeparatorLiteral());
             parser.AddParsedSubObject(BuildListAdminActions());
             parser.AddParsedSubObject(new LiteralControl("\r\n                        "));
             return toolbar;
         }
 
-        private RadAjaxPanel __BuildControlActionsToolbarPanel()
+        private RadAjaxPanel BuildActionsToolbarPanel()
         {
             RadAjaxPanel panel = new RadAjaxPanel();
             ActionsToolbarPanel = panel;
@@ -80,23 +80,23 @@ namespace ASP
             // flow of the surrounding layout.
             panel.RenderMode = UpdatePanelRenderMode.Inline;
             IParserAccessor parser = panel;
-            parser.AddParsedSubObject(__BuildControl__control575());
+            parser.AddParsedSubObject(BuildActionsToolbarPanelOpeningLiteral());
             parser.AddParsedSubObject(BuildActionsToolbar());
             parser.AddParsedSubObject(new LiteralControl("\r\n                       "));
             return panel;
         }
 
-        private LiteralControl __BuildControl__control623()
+        private LiteralControl BuildRecentActivityOpeningLiteral()
         {
             return new LiteralControl("\r\n                        <!-- End of Passwords Grid -->\r\n\r\n                        <!-- Beginning of Recent Activity Grid -->\r\n                        ");
         }
 
-        private LiteralControl __BuildControl__control624()
+        private LiteralControl BuildRecentActivityTitleOpeningLiteral()
         {
             return new LiteralControl("\r\n                        <div class=\"title\" style=\"padding-top: 25px;\">");
         }
 
-        private System.Web.UI.WebControls.Image __BuildControlRecentyActivityImage()
+        private System.Web.UI.WebControls.Image BuildRecentyActivityImage()
         {
             System.Web.UI.WebControls.Image image = new System.Web.UI.WebControls.Image();
             RecentyActivityImage = image;
@@ -107,12 +107,12 @@ namespace ASP
             return image;
         }
 
-        private LiteralControl __BuildControl__control625()
+        private LiteralControl BuildRecentActivityTitleTextLiteral()
         {
             return new LiteralControl("&nbsp;&nbsp;Recent Activity&nbsp;");
         }
 
-        private ImageButton __BuildControlImageButton1()
+        private ImageButton BuildImageButton1()
         {
             ImageButton button = new ImageButton();
             ImageButton1 = button;
@@ -125,12 +125,12 @@ namespace ASP
             return button;
         }
 
-        private LiteralControl __BuildControl__control626()
+        private LiteralControl BuildRecentActivityTitleSpacerLiteral()
         {
             return new LiteralControl("&nbsp;");
         }
 
-        private LinkButton __BuildControlClearFilterButton()
+        private LinkButton BuildClearFilterButton()
         {
             LinkButton button = new LinkButton();
             ClearFilterButton = button;
@@ -148,13 +148,13 @@ namespace ASP
             return button;
         }
 
-        private LiteralControl __BuildControl__control628()
+        private LiteralControl BuildRecentActivityTitleClosingLiteral()
         {
             // Closes the title div opened by the preceding literal.
             return new LiteralControl("</div>\r\n                            ");
         }
 
-        private GridDateTimeColumn __BuildControl__control631()
+        private GridDateTimeColumn BuildAuditDateColumn()
         {
             GridDateTimeColumn column = new GridDateTimeColumn();
             // Sorting on the raw DateTime keeps chronological order instead of the order of the
@@ -171,27 +171,27 @@ namespace ASP
             return column;
         }
 
-        private GridTemplateColumn __BuildControl__control632()
+        private GridTemplateColumn BuildActivityColumn()
         {
             return CreateEncodedTextColumn("Activity", "Activity");
         }
 
-        private GridTemplateColumn __BuildControl__control636()
+        private GridTemplateColumn BuildUserIdColumn()
         {
             return CreateEncodedTextColumn("UserID", "UserID");
         }
 
-        private GridTemplateColumn __BuildControl__control640()
+        private GridTemplateColumn BuildFirstNameColumn()
         {
             return CreateEncodedTextColumn("FirstName", "First Name");
         }
 
-        private GridTemplateColumn __BuildControl__control644()
+        private GridTemplateColumn BuildSurnameColumn()
         {
             return CreateEncodedTextColumn("Surname", "Surname");
         }
 
-        private GridTemplateColumn __BuildControl__control648()
+        private GridTemplateColumn BuildIPAddressColumn()
         {
             return CreateEncodedTextColumn("IPAddress", "IP Address");
         }
@@ -244,30 +244,30 @@ namespace ASP
         protected override void FrameworkInitialize()
         {
             base.FrameworkInitialize();
-            __BuildControlTree(this);
+            BuildControlTree(this);
         }
 
-        private void __BuildControlTree(passwords_shared_viewpasswords_aspx page)
+        private void BuildControlTree(passwords_shared_viewpasswords_aspx page)
         {
             IParserAccessor parser = page;
             parser.AddParsedSubObject(new LiteralControl("<!DOCTYPE html>\r\n<html>\r\n<head>\r\n    <title>View Passwords</title>\r\n    <script src=\"/scripts/viewpasswords.js\"></script>\r\n</head>\r\n<body>\r\n    "));
-            parser.AddParsedSubObject(__BuildControlform1());
+            parser.AddParsedSubObject(BuildForm1());
             parser.AddParsedSubObject(new LiteralControl("\r\n</body>\r\n</html>\r\n"));
         }
 
-        private HtmlForm __BuildControlform1()
+        private HtmlForm BuildForm1()
         {
             HtmlForm form = new HtmlForm();
             form.ID = "form1";
             Control[] controls =
             {
-                __BuildControlActionsToolbarPanel(),
-                __BuildControl__control623(), __BuildControl__control624(), __BuildControlRecentyActivityImage(),
-                __BuildControl__control625(), __BuildControlImageButton1(), __BuildControl__control626(),
-                __BuildControlClearFilterButton(), __BuildControl__control628(),
+                BuildActionsToolbarPanel(),
+                BuildRecentActivityOpeningLiteral(), BuildRecentActivityTitleOpeningLiteral(), BuildRecentyActivityImage(),
+                BuildRecentActivityTitleTextLiteral(), BuildImageButton1(), BuildRecentActivityTitleSpacerLiteral(),
+                BuildClearFilterButton(), BuildRecentActivityTitleClosingLiteral(),
                 BuildRadGrid2(),
                 BuildGridToolbarOpeningLiteral(), BuildGridToolbarIndentLiteral(), BuildRefreshAuditingButton(),
-                BuildGridToolbarSeparatorLiteral(), BuildGridActionsComboBox3(), BuildGridToolbarTrailingLiteral(),
+                BuildToolbarSeparatorLiteral(), BuildGridActionsComboBox3(), BuildGridToolbarTrailingLiteral(),
                 new LiteralControl("</div>\r\n    "),
             };
             foreach (Control control in controls)
@@ -275,48 +275,28 @@ namespace ASP
             return form;
         }
 
-        private LiteralControl __BuildControl__control575()
+        private LiteralControl BuildActionsToolbarPanelOpeningLiteral()
         {
             return new LiteralControl("\r\n                        ");
         }
 
-        private LiteralControl __BuildControl__control576()
+        private LiteralControl BuildActionsToolbarOpeningLiteral()
         {
             return new LiteralControl("\r\n                            ");
         }
 
-        private LiteralControl __BuildControl__control580()
-        {
-            return BuildGridToolbarSeparatorLiteral();
-        }
-
-        private LiteralControl __BuildControl__control582()
-        {
-            return BuildGridToolbarSeparatorLiteral();
-        }
-
-        private LiteralControl __BuildControl__control584()
-        {
-            return BuildGridToolbarSeparatorLiteral();
-        }
-
-        private LiteralControl __BuildControl__control596()
-        {
-            return BuildGridToolbarSeparatorLiteral();
-        }
-
-        private LiteralControl __BuildControl__control597()
+        private LiteralControl BuildListAdminActionsOpeningLiteral()
         {
             return new LiteralControl("\r\n                                ");
         }
 
-        private HtmlGenericControl __BuildControlModifyActions()
+        private HtmlGenericControl BuildModifyActions()
         {
             ModifyActions = CreateInlineActions("ModifyActions");
             return ModifyActions;
         }
 
-        private HtmlGenericControl __BuildControlGridActions()
+        private HtmlGenericControl BuildGridActions()
         {
             GridActions = CreateInlineActions("GridActions");
             return GridActions;
@@ -330,13 +310,13 @@ namespace ASP
             return container;
         }
 
-        private LinkButton __BuildControlDocumentsButton()
+        private LinkButton BuildDocumentsButton()
         {
             DocumentsButton = CreateToolbarLink("DocumentsButton", "Documents");
             return DocumentsButton;
         }
 
-        private LinkButton __BuildControlPermalinkButton()
+        private LinkButton BuildPermalinkButton()
         {
             PermalinkButton = CreateToolbarLink("PermalinkButton", "Permalink");
             return PermalinkButton;
@@ -352,7 +332,7 @@ namespace ASP
             return button;
         }
 
-        private void __BuildControl__control598(RadComboBoxItemCollection items)
+        private void BuildListAdminActionItems(RadComboBoxItemCollection items)
         {
             // Like the grid actions' heading: no Value, shown in italic.
             RadComboBoxItem heading = new RadComboBoxItem();

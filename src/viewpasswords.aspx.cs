@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -228,10 +227,9 @@ namespace ASP
             literal.TemplateControl = this;
             literal.DataBinding += (sender, e) =>
             {
-                DataBoundLiteralControl boundLiteral = (DataBoundLiteralControl)sender;
                 // Eval's result is HTML-encoded before it is written, so markup in audit values
                 // renders as text; a null field throws here instead of showing empty.
-                boundLiteral.SetDataBoundString(0, Convert.ToString(HttpUtility.HtmlEncode(Eval(fieldName).ToString()), CultureInfo.CurrentCulture));
+                literal.SetDataBoundString(0, HttpUtility.HtmlEncode(Eval(fieldName).ToString()));
             };
             return literal;
         }
